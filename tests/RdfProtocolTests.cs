@@ -57,6 +57,7 @@ namespace CustomDeliveryProtocol.Tests
             for (int i = 0; i < 2; i++)
             {
                 Assert.Equal(p_Items[i].SelectSingleNode("link").InnerText, p_Lis[i].Attributes["rdf:resource"].Value);
+                Assert.Equal(p_Items[i].Attributes["rdf:about"].Value, p_Lis[i].Attributes["rdf:resource"].Value);
             }
 
             XmlNode p_Newest = p_Items[0];
