@@ -50,20 +50,21 @@ namespace CustomDeliveryProtocol.Tests
             XmlNamespaceManager p_NsMgr = new XmlNamespaceManager(p_Feed.NameTable);
             p_NsMgr.AddNamespace("rdf", "http://www.w3.org/1999/02/22-rdf-syntax-ns#");
             p_NsMgr.AddNamespace("dc", "http://purl.org/dc/elements/1.1/");
-            XmlNodeList p_Lis = p_Feed.SelectNodes("/rdf:RDF/channel/items/rdf:Seq/rdf:li", p_NsMgr);
-            XmlNodeList p_Items = p_Feed.SelectNodes("/rdf:RDF/item", p_NsMgr);
+            p_NsMgr.AddNamespace("rss", "http://purl.org/rss/1.0/");
+            XmlNodeList p_Lis = p_Feed.SelectNodes("/rdf:RDF/rss:channel/rss:items/rdf:Seq/rdf:li", p_NsMgr);
+            XmlNodeList p_Items = p_Feed.SelectNodes("/rdf:RDF/rss:item", p_NsMgr);
             Assert.Equal(2, p_Lis.Count);
             Assert.Equal(2, p_Items.Count);
             for (int i = 0; i < 2; i++)
             {
-                Assert.Equal(p_Items[i].SelectSingleNode("link").InnerText, p_Lis[i].Attributes["rdf:resource"].Value);
+                Assert.Equal(p_Items[i].SelectSingleNode("rss:link", p_NsMgr).InnerText, p_Lis[i].Attributes["rdf:resource"].Value);
                 Assert.Equal(p_Items[i].Attributes["rdf:about"].Value, p_Lis[i].Attributes["rdf:resource"].Value);
             }
 
             XmlNode p_Newest = p_Items[0];
             Assert.Same(p_Newest, p_Feed.DocumentElement.ChildNodes[1]);
-            Assert.Equal("ユーザ = 佐藤報告(2026-12-02)", p_Newest.SelectSingleNode("title").InnerText);
-            Assert.Equal("作業時間 = 5\r\n作業内容 =結合試験", p_Newest.SelectSingleNode("description").InnerText);
+            Assert.Equal("ユーザ = 佐藤報告(2026-12-02)", p_Newest.SelectSingleNode("rss:title", p_NsMgr).InnerText);
+            Assert.Equal("作業時間 = 5\r\n作業内容 =結合試験", p_Newest.SelectSingleNode("rss:description", p_NsMgr).InnerText);
             Assert.Equal("在庫管理", p_Newest.SelectSingleNode("dc:subject", p_NsMgr).InnerText);
             Assert.Equal("2026-12-02", p_Newest.SelectSingleNode("dc:date", p_NsMgr).InnerText);
         }
